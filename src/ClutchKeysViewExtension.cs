@@ -335,8 +335,6 @@ namespace ClutchKeysViewExtension
             if (IsAltShiftPressed())
             {
                 isZooming = true;
-                // The position is taken relative to the workspace, but the move handler measures
-                // against the ZoomBorder. The first delta mixes those two frames.
                 position = e.GetPosition(workspace);
             }
         }
@@ -355,7 +353,7 @@ namespace ClutchKeysViewExtension
                         var zoomBorder = border.GetChildOfType<ZoomBorder>();
                         if (zoomBorder != null)
                         {
-                            Point newPosition = e.GetPosition(zoomBorder);
+                            Point newPosition = e.GetPosition(workspace);
                             // Dragging upward gives a positive delta and zooms in. For example, a
                             // start Y of 100 and a new Y of 80 gives a delta of 20, so the step is
                             // +0.2.

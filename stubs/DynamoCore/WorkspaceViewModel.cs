@@ -86,8 +86,5 @@ namespace Dynamo.Utilities
     /// </summary>
     public class Point2D
     {
-        public double X { get; set; }
-
-        public double Y { get; set; }
     }
 }

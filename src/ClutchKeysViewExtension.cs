@@ -222,8 +222,8 @@ namespace ClutchKeysViewExtension
 
         private void BackgroundGrid_LayoutUpdated(object sender, EventArgs e)
         {
-            // Should check layout updates only once at the beginning.
-            if (!isInitialized)
+            // Should check layout updates only once, as soon as the 3D view exists.
+            if (!isInitialized && FindWatch3DView() != null)
             {
                 UpdateDynamoClutchKeys();
                 isInitialized = true;
@@ -360,7 +360,7 @@ namespace ClutchKeysViewExtension
                             zoomDelta = position.Y - newPosition.Y;
                             double zoomStep = zoomDelta > 0 ? aliasZoomStep : -aliasZoomStep;
 
-                            if (Zoom(zoomDelta, zoomStep))
+                            if (zoomDelta != 0 && Zoom(zoomDelta, zoomStep))
                             {
                                 // The anchor moves only when the zoom was applied, so a failed
                                 // zoom keeps building the delta from the original point.

@@ -46,7 +46,7 @@ namespace ClutchKeysViewExtension
 
         private PreferenceSettings preferenceSettings;
         private ViewLoadedParams viewLoadedParams;
-        private Viewport3DX viewport3DX;
+        private Viewport3DX watch3DView;
         private WorkspaceView workspace;
         private Assembly dynamoCoreAssembly;
         private bool isInitialized;
@@ -527,18 +527,18 @@ namespace ClutchKeysViewExtension
         private Viewport3DX FindWatch3DView()
         {
             // Skip searching if watch3DView has already been found.
-            if (viewport3DX != null)
+            if (watch3DView != null)
             {
-                return viewport3DX;
+                return watch3DView;
             }
 
             Grid backgroundGrid = viewLoadedParams.DynamoWindow.FindName(Properties.Resources.BackgroundGrid) as Grid;
             if (backgroundGrid != null)
             {
-                viewport3DX = backgroundGrid.GetChildOfType<Viewport3DX>();
+                watch3DView = backgroundGrid.GetChildOfType<Viewport3DX>();
             }
 
-            return viewport3DX;
+            return watch3DView;
         }
     }
 }

@@ -13,8 +13,8 @@ namespace ClutchKeysViewExtension.Infrastructure
         /// </summary>
         public static string GetExtensionDirectory()
         {
-            string environment = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string directory = Path.Combine(environment, Properties.Resources.ClutchKeysViewExtensionFolderName);
+            string appDataDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string directory = Path.Combine(appDataDirectory, Properties.Resources.ClutchKeysViewExtensionFolderName);
 
             if (!Directory.Exists(directory))
             {

@@ -20,10 +20,9 @@ namespace ClutchKeysViewExtension.Infrastructure
 
             // The first write creates the file, so this header line appears only when no log
             // existed before.
-            string text = logFilename + " is created.";
             if (File.Exists(logFilename) == false)
             {
-                WriteFormattedLog(LogLevel.DEBUG, text);
+                WriteFormattedLog(LogLevel.DEBUG, logFilename + " is created.");
             }
         }
 
